@@ -7,7 +7,8 @@ using KNmPcalsBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a fault's own message only when exception details are included.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KNmPcalsService : IKNmPcalsWCF
     {
         public static string[] Providers = new string[0];
