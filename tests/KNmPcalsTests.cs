@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using KNmPcalsBD;
 using Xunit;
 
 namespace KNmPcalsBD.Tests
@@ -17,21 +16,26 @@ namespace KNmPcalsBD.Tests
         ServiceHost host;
         int port;
 
+        void OpenHost()
+        {
+            host = AppServer.Program.Open("localhost:" + port, Service, new[] { "dspEmpleados", "dspCargos" });
+        }
+
         KNmPcals Connect(int port)
         {
             this.port = port;
-            host = AppServer.Program.Open("localhost:" + port, Service, new[] { "dspEmpleados", "dspCargos" });
+            OpenHost();
             KNmPcals app = new KNmPcals();
             app.Set_Appserver("localhost:" + port, Service);
             return app;
         }
 
-        KNmPcals Login(int port, string user)
+        KNmPcals Login(int port)
         {
             KNmPcals app = Connect(port);
             object data;
             string error;
-            Assert.Equal(0, app.ProgramLogin(new object[] { user }, out data, out error));
+            Assert.Equal(0, app.ProgramLogin(new object[] { "ana" }, out data, out error));
             return app;
         }
 
@@ -39,7 +43,7 @@ namespace KNmPcalsBD.Tests
         void DropSessions()
         {
             host.Abort();
-            host = AppServer.Program.Open("localhost:" + port, Service, new[] { "dspEmpleados", "dspCargos" });
+            OpenHost();
         }
 
         public void Dispose()
@@ -62,7 +66,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void MidasDataCallsReachTheServer()
         {
-            KNmPcals app = Login(8612, "ana");
+            KNmPcals app = Login(8612);
             int recsOut, errorCount;
             object parameters = DBNull.Value, owner = "o";
             Assert.Equal("dspEmpleados||", app.AS_GetRecords("dspEmpleados", 5, out recsOut, 0, null, ref parameters, ref owner));
@@ -87,7 +91,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void ServerCallsReachTheServer()
         {
-            KNmPcals app = Login(8613, "ana");
+            KNmPcals app = Login(8613);
             object data;
             string error;
             Assert.Equal(2, app.Generic(new object[] { "a", 1 }, out data));
@@ -118,7 +122,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void RetryingCallsLogInAgainAfterTheSessionDrops()
         {
-            KNmPcals app = Login(8614, "ana");
+            KNmPcals app = Login(8614);
             app.AsignaEmpresa(new object[] { "EMP01" });
             DropSessions();
             object data;
@@ -135,7 +139,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void CallsAfterDisposeFail()
         {
-            KNmPcals app = Login(8615, "ana");
+            KNmPcals app = Login(8615);
             app.Dispose();
             object data;
             COMException e = Assert.Throws<COMException>(() => app.Generic(new object[] { "a" }, out data));
@@ -145,7 +149,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void ServerFaultReachesTheCallerWithItsMessage()
         {
-            KNmPcals app = Login(8616, "ana");
+            KNmPcals app = Login(8616);
             object parameters = null, owner = null;
             COMException e = Assert.Throws<COMException>(() => app.AS_Execute("dspCargos", "", ref parameters, ref owner));
             Assert.Equal("Falta el comando", e.Message);
@@ -154,7 +158,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void CallsThatDoNotRetryReportInactivityAfterTheSessionDrops()
         {
-            KNmPcals app = Login(8617, "ana");
+            KNmPcals app = Login(8617);
             DropSessions();
             object data;
             COMException e = Assert.Throws<COMException>(() => app.Generic(new object[] { "a" }, out data));
@@ -176,7 +180,7 @@ namespace KNmPcalsBD.Tests
         [Fact]
         public void InputThatIsNotAnArrayFailsTheCast()
         {
-            KNmPcals app = Login(8619, "ana");
+            KNmPcals app = Login(8619);
             COMException e = Assert.Throws<COMException>(() => app.GenerarRMT("a"));
             Assert.Contains("System.InvalidCastException", e.Message);
             Assert.Throws<InvalidCastException>(() => app.AS_DataRequest("dspCargos", "a"));
