@@ -51,7 +51,7 @@ namespace KNmPcalsBD
         /// Rebuilds the channel and logs in again from the endpoint values and login payload cached
         /// by the last Set_Appserver and ProgramLogin calls. If neither has run yet, it replays
         /// nulls. Only a result of 1 counts as a failed login. A communication or timeout failure
-        /// inside ProgramLogin returns 0, so it does not throw here.
+        /// inside ProgramLogin returns 1, so it throws here with that failure's message.
         /// </summary>
         private void InicializaServer()
         {
@@ -69,6 +69,8 @@ namespace KNmPcalsBD
             // The contract requires a session, so every new channel is a new server session. The
             // session state from the last login does not carry over, which is why every reconnect
             // goes through InicializaServer and logs in again.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmPcalsWCF>(valueA, valueB).Channel;
         }
      
@@ -94,9 +96,8 @@ namespace KNmPcalsBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                objResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (objResult == null) ? DBNull.Value : objResult;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -315,13 +316,13 @@ namespace KNmPcalsBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -527,14 +528,8 @@ namespace KNmPcalsBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                {
-                    object[] valor = (object[])pDataIN;
-                    object[] dataOutEJECSQL;
-                    int iV = com.EjecutarSQL(valor, out dataOutEJECSQL, out pStError);
-                    pDataOUT = dataOutEJECSQL;
-                    return iV;
-                }
+                // The server may already have run the statement, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -548,8 +543,8 @@ namespace KNmPcalsBD
 
         public void Dispose()
         {
-            // Close on a faulted channel throws, so a faulted channel is aborted instead. After
-            // Set_Appserver has replaced the channel, only the current one is closed here.
+            // Close on a faulted channel throws, so a faulted channel is aborted instead.
+            // Set_Appserver aborts each channel it replaces, so only the current one is left.
             if (com != null)
             {
                 if (((IClientChannel)com).State == CommunicationState.Faulted)

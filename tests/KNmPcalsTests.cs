@@ -61,6 +61,10 @@ namespace KNmPcalsBD.Tests
             Assert.Equal(new object[] { "ana" }, data);
             Assert.Equal(1, app.ProgramLogin(new object[] { "" }, out data, out error));
             Assert.Equal("Falta el usuario", error);
+
+            // A login that fails on the way is a failed login.
+            DropSessions();
+            Assert.Equal(1, app.ProgramLogin(new object[] { "ana" }, out data, out error));
         }
 
         [Fact]
@@ -125,15 +129,13 @@ namespace KNmPcalsBD.Tests
             KNmPcals app = Login(8614);
             app.AsignaEmpresa(new object[] { "EMP01" });
             DropSessions();
+            int recsOut;
+            object parameters = DBNull.Value, owner = null;
+            Assert.Equal("dspEmpleados|c|", app.AS_GetRecords("dspEmpleados", 2, out recsOut, 0, "c", ref parameters, ref owner));
             object data;
             string error;
             Assert.Equal(0, app.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
             Assert.Equal(new object[] { "ana", "", "SELECT 1" }, data);
-
-            DropSessions();
-            int recsOut;
-            object parameters = DBNull.Value, owner = null;
-            Assert.Equal("dspEmpleados|c|", app.AS_GetRecords("dspEmpleados", 2, out recsOut, 0, "c", ref parameters, ref owner));
         }
 
         [Fact]
@@ -163,6 +165,25 @@ namespace KNmPcalsBD.Tests
             object data;
             COMException e = Assert.Throws<COMException>(() => app.Generic(new object[] { "a" }, out data));
             Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+
+            // The client logs in again, as the message asks. After a timeout the server may
+            // already have run a write, so it is not sent again.
+            string error;
+            int errorCount;
+            object owner = null;
+            Action[] writes =
+            {
+                () => app.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error),
+                () => app.AS_ApplyUpdates("dspEmpleados", "d", -1, out errorCount, ref owner)
+            };
+            foreach (Action write in writes)
+            {
+                app.Set_Appserver("localhost:" + port, Service);
+                Assert.Equal(0, app.ProgramLogin(new object[] { "ana" }, out data, out error));
+                DropSessions();
+                e = Assert.Throws<COMException>(write);
+                Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            }
         }
 
         [Fact]
@@ -171,9 +192,9 @@ namespace KNmPcalsBD.Tests
             KNmPcals app = Connect(8618);
             app.BuscarFechaServidor();
             DropSessions();
-            object data;
-            string error;
-            COMException e = Assert.Throws<COMException>(() => app.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
+            int recsOut;
+            object parameters = null, owner = null;
+            COMException e = Assert.Throws<COMException>(() => app.AS_GetRecords("dspEmpleados", 2, out recsOut, 0, "c", ref parameters, ref owner));
             Assert.Equal("Falta el usuario", e.Message);
         }
 
