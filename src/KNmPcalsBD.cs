@@ -116,21 +116,21 @@ namespace KNmPcalsBD
 
             // Any non-array Params is wrapped as a single element. For example, Params = 5 is sent
             // as { 5 }, and DBNull is sent as { "" }.
-            object[] demo;
+            object[] paramArray;
             if ((Params is object[]) && !(Params is System.DBNull))
             {
-                demo = (object[])Params;
+                paramArray = (object[])Params;
             }
             else
             {
-                demo = new object[1];
-                demo[0] = Params;
+                paramArray = new object[1];
+                paramArray[0] = Params;
             }
             try
             {
-                object objResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref demo, ref OwnerData);
+                object objResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
                 // The ref Params returned to the client is always reset to "". Whatever the server
-                // writes back into demo is not passed on.
+                // writes back into paramArray is not passed on.
                 Params = "";
                 return objResult;
             }
@@ -141,14 +141,14 @@ namespace KNmPcalsBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                object objResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref demo, ref OwnerData);
+                object objResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
                 Params = "";
                 return objResult;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object objResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref demo, ref OwnerData);
+                object objResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
                 Params = "";
                 return objResult;
             }
@@ -332,23 +332,23 @@ namespace KNmPcalsBD
         
         public int Generic(Object pDataIN, out Object pDataOUT)
         {
-            object[] demo;
+            object[] dataIn;
             // Same convention as AS_DataRequest: DBNull becomes { "" }, and any other value must
             // be an object[].
             if (pDataIN is System.DBNull)
             {
-                demo = new object[1];
-                demo[0] = "";
+                dataIn = new object[1];
+                dataIn[0] = "";
             }
             else
             {
-                demo = (object[])pDataIN;
+                dataIn = (object[])pDataIN;
             }
             try
             {
-                object[] tyty;
-                int iv = com.Generic(demo, out tyty);
-                pDataOUT = tyty;
+                object[] dataOut;
+                int iv = com.Generic(dataIn, out dataOut);
+                pDataOUT = dataOut;
                 return iv;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -422,9 +422,9 @@ namespace KNmPcalsBD
             try
             {
                 object[] iArrPrograma = (object[])pArrPrograma;
-                object[] tea;
-                com.BuscarPathProgramaArreglo(iArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tea);
-                pDataOUT = tea;
+                object[] dataOut;
+                com.BuscarPathProgramaArreglo(iArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;
             }
             catch (System.ServiceModel.FaultException ex)
             {
