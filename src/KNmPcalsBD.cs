@@ -302,9 +302,8 @@ namespace KNmPcalsBD
                 // Cached before the cast and the call, so InicializaServer replays exactly what
                 // the client last passed, even if this login then fails.
                 g_data_in = p_data_in;
-                object[] rDatain = (object[])p_data_in;
                 object[] rDatOut;
-                int oResult = com.ProgramLogin(rDatain, out rDatOut, out p_txtError);
+                int oResult = com.ProgramLogin((object[])p_data_in, out rDatOut, out p_txtError);
                 p_data_out = rDatOut;
                 return oResult;
             }
@@ -421,9 +420,8 @@ namespace KNmPcalsBD
         {
             try
             {
-                object[] iArrPrograma = (object[])pArrPrograma;
                 object[] dataOut;
-                com.BuscarPathProgramaArreglo(iArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
                 pDataOUT = dataOut;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -448,9 +446,7 @@ namespace KNmPcalsBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                int iT = com.GenerarRMT(_pDataIN);
-                return iT;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -478,8 +474,7 @@ namespace KNmPcalsBD
         {
             try
             {
-                object[] valor = (object[])pDataIN;
-                com.AsignaEmpresa(valor);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -503,9 +498,8 @@ namespace KNmPcalsBD
         {
             try
             {
-                object[] valor = (object[])pDataIN;
                 object[] dataOutEJECSQL;
-                int iV = com.EjecutarSQL(valor, out dataOutEJECSQL, out pStError);
+                int iV = com.EjecutarSQL((object[])pDataIN, out dataOutEJECSQL, out pStError);
                 pDataOUT = dataOutEJECSQL;
                 return iV;
             }
@@ -519,9 +513,8 @@ namespace KNmPcalsBD
                 // sent once more on the fresh, logged-in channel.
                 InicializaServer();
                 {
-                    object[] valor = (object[])pDataIN;
                     object[] dataOutEJECSQL;
-                    int iV = com.EjecutarSQL(valor, out dataOutEJECSQL, out pStError);
+                    int iV = com.EjecutarSQL((object[])pDataIN, out dataOutEJECSQL, out pStError);
                     pDataOUT = dataOutEJECSQL;
                     return iV;
                 }
